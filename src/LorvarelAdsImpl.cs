@@ -82,11 +82,10 @@ public partial class LorvarelAdsImpl : LORVARELAds {
       .getOrElse(int.MinValue);
     manualInterstitialCooldown = manualInterConfig.map(a => a.cooldown);
     midGameInterstitials = config.interstitials.flatMap(a => a.midgame);
-    // Backdates the last global show. For example, globalCooldown 30 and globalDelay 10 give -40,
-    // so globalNext is -10 and the first interstitial is allowed immediately. A positive delay
-    // therefore makes the first interstitial come earlier, not later.
+    // Backdates the last global show, as for the manual one. For example, globalCooldown 30 and
+    // globalDelay 10 give -20, so globalNext is 10 and no interstitial shows before 10 seconds.
     lastInterstitial = config.interstitials
-      .map(a => (0 - a.globalCooldown - a.globalDelay))
+      .map(a => (0 - a.globalCooldown + a.globalDelay))
       .getOrElse(int.MinValue);
     globalCooldown = config.interstitials.map(a => a.globalCooldown).getOrElse(0);
   }
