@@ -51,7 +51,7 @@ public class DebugX : MonoBehaviour
         Debug.DrawLine(p[3], p[0], col);
     }
 
-    public static void DrawPoint(Vector3 pos, Color col, float scale, float duration = 1)
+    public static void DrawPoint(Vector3 pos, Color col, float scale = 0.1f, float duration = 1)
     {
         // Six points at distance scale along ±y, ±x and ±z form the tips of an octahedron.
         var p = new[]

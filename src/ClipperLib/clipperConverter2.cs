@@ -6,21 +6,21 @@ namespace ClipperLib {
 	using Path = System.Collections.Generic.List<ClipperLib.IntPoint>;
 	using Paths = System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>>;
 	
-	class ClipperConverter{
+	static class ClipperConverter{
 		/// <summary>
 		/// Clipper works on integers, so coordinates are multiplied by Scale. For example, 0.25
 		/// becomes 2500 and converts back to 0.25. Detail finer than 1/Scale is lost.
 		/// </summary>
 		public static double Scale = 10000;
 	
-		public static List<IntPoint> VectorListToPath(List<Vector2> vec){
+		public static List<IntPoint> VectorListToPath(this List<Vector2> vec){
 			List<IntPoint> path = new List<IntPoint>();
 			foreach(Vector2 p in vec){
 				path.Add( new IntPoint( p.x*Scale , p.y*Scale) );
 			}
 			return path;
 		}
-		public static List<Vector2> PathToVectorList(List<IntPoint> path){
+		public static List<Vector2> PathToVectorList(this List<IntPoint> path){
 			List<Vector2> vec = new List<Vector2>();
 			foreach(IntPoint p in path){
 				// Dividing as double before casting to float keeps precision for large
