@@ -62,8 +62,7 @@ static class Program {
 
 	static IEnumerable<dfControl> Shown(Transform t) {
 		var control = t.GetComponent<dfControl>();
-		if (control != null && !control.IsShown) yield break;
-		if (control != null) yield return control;
+		if (control != null && control.IsShown) yield return control;
 		for (var i = 0; i < t.childCount; i++)
 			foreach (var c in Shown(t.GetChild(i))) yield return c;
 	}

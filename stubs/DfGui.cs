@@ -85,7 +85,9 @@ public class dfControl : MonoBehaviour {
 	/// <summary>Host-facing: whether this control can be seen and tapped now.</summary>
 	public bool IsShown {
 		get {
-			if (dfGUIManager.modals.Count > 0 && !IsWithin(dfGUIManager.modals.Peek())) return false;
+			// A modal holds the input while it is shown.
+			var modal = dfGUIManager.modals.FirstOrDefault(m => m && m.gameObject.activeInHierarchy);
+			if (modal != null && !IsWithin(modal)) return false;
 			for (var t = transform; t != null; t = t.parent) {
 				if (!t.gameObject.activeInHierarchy) return false;
 				var c = t.GetComponent<dfControl>();
@@ -162,7 +164,7 @@ public class dfGUIManager : MonoBehaviour {
 
 	public dfGUIManager() { managers.Add(this); }
 
-	public static IEnumerable<dfGUIManager> ActiveManagers => managers.Where(m => m && m.gameObject.activeInHierarchy);
+	public static IEnumerable<dfGUIManager> ActiveManagers => managers.Where(m => m && !m.gameObject.isAsset && m.gameObject.activeInHierarchy);
 	public Vector2 GetScreenSize() => new Vector2(Screen.width, Screen.height);
 	public static void PushModal(dfControl control) { modals.Push(control); }
 	public static void PopModal() { modals.Pop(); }
