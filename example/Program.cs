@@ -106,7 +106,7 @@ static class Program {
 		var camera = Camera.main;
 		if (camera == null) return;
 		foreach (var mouse in UnityEngine.Object.FindObjectsOfType<Mouse>())
-			Console.WriteLine("  " + mouse.name.Replace("(Clone)", "") + " at " + Pixels(camera, mouse.transform.position));
+			Console.WriteLine("  " + mouse.name.Replace("(Clone)", "") + " type " + mouse.charType + " at " + Pixels(camera, mouse.transform.position));
 		foreach (var cheese in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>().Where(e => e.GetComponent<MeshFilter>() != null))
 			Console.WriteLine("  cheese " + string.Join(" ", cheese.points.Select(p => Pixels(camera, cheese.transform.TransformPoint(p)))));
 	}
