@@ -13,10 +13,7 @@ public enum dfAnchorStyle {
 
 public enum dfPivotPoint { TopLeft, MiddleCenter }
 
-public class dfMouseEventArgs {
-	public readonly dfControl Source;
-	public dfMouseEventArgs(dfControl source) { Source = source; }
-}
+public class dfMouseEventArgs { }
 
 public delegate void MouseEventHandler(dfControl control, dfMouseEventArgs mouseEvent);
 public delegate void PropertyChangedEventHandler<T>(dfControl control, T value);
@@ -106,7 +103,7 @@ public class dfControl : MonoBehaviour {
 	/// <summary>Host-facing: a tap. MouseDown and MouseUp on the control, then Click bubbling up.</summary>
 	public bool Tap() {
 		if (!IsShown) return false;
-		var args = new dfMouseEventArgs(this);
+		var args = new dfMouseEventArgs();
 		MouseDown?.Invoke(this, args);
 		Signal("OnMouseDown", args);
 		MouseUp?.Invoke(this, args);
@@ -151,9 +148,9 @@ public class dfScrollPanel : dfControl {
 	public Vector2 ScrollPosition;
 }
 
+// Nothing is drawn, so the tweened value has no target here.
 public class dfTweenFloat : MonoBehaviour {
-	public bool IsPlaying { get; private set; }
-	public void Play() { IsPlaying = true; }
+	public void Play() { }
 }
 
 public class dfGUIManager : MonoBehaviour {

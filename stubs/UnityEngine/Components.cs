@@ -39,7 +39,6 @@ namespace UnityEngine {
 		readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		public void SetTexture(int id, Texture texture) { textures[id] = texture; }
-		public Texture GetTexture(int id) => textures.GetValueOrDefault(id);
 		public void SetFloat(int id, float value) { floats[id] = value; }
 	}
 
@@ -54,7 +53,7 @@ namespace UnityEngine {
 	}
 
 	public class Animator : Behaviour {
-		public string state { get; private set; }
+		public string state;
 		public void Play(string stateName) { state = stateName; }
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
@@ -73,27 +74,42 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 			this.interstitialFns = interstitialFns == null ? F.none<InterstitialFns>() : F.some(interstitialFns);
 			this.incentivizedFns = incentivizedFns == null ? F.none<IncentivizedFns>() : F.some(incentivizedFns);
 		}
+	}
 
-		// The SDKs share one shape, so their functions are made alike.
-		protected static BannerFns banners(AdSdk sdk) {
-			return new BannerFns(type => sdk.showBanner(type == LORVARELConfig.Banner.Type.Top), sdk.hideBanner);
-		}
+	/// <summary>
+	/// A network whose SDK has the shape they share: set up with its app id, then serving the kinds
+	/// of ad that are asked of it.
+	/// </summary>
+	class SdkAdNetwork : BaseAdNetworkProvider {
+		SdkAdNetwork(
+			AdNetwork network, IRxVal<bool> videoInterstitialShowing, BannerFns bannerFns, InterstitialFns interstitialFns, IncentivizedFns incentivizedFns
+		) : base(network, videoInterstitialShowing, bannerFns, interstitialFns, incentivizedFns) { }
 
-		protected static InterstitialFns interstitials(AdSdk sdk) {
-			return new InterstitialFns(sdk.cacheInterstitial, sdk.showInterstitial);
-		}
+		public static Option<IAdNetworkProvider> apply(
+			LORVARELConfig config, Fn<LORVARELConfig, bool> isEnabled, LORVARELConfig.NetworkSettings settings,
+			AdNetwork network, AdSdk sdk, bool banners, bool interstitials, bool videos
+		) {
+			if (!config.adNetInterstitialsEnabled(isEnabled)) return F.none<IAdNetworkProvider>();
 
-		/// <summary>A video whose future completes with whether it was watched to the end.</summary>
-		protected static IncentivizedFns videos(AdSdk sdk, IRxVal<bool> showing) {
+			sdk.init(settings.appId);
+			Log.debug(network + " initialized with app id " + settings.appId);
+
+			var showing = new RxVal<bool>(false);
 			sdk.videoStarted += () => showing.value = true;
-			return new IncentivizedFns(sdk.isVideoAvailable, () => {
-				var watched = new FutureImpl<bool>();
-				sdk.showVideo(completed => {
-					showing.value = false;
-					watched.completeSuccess(completed);
-				});
-				return F.some<Future<bool>>(watched);
-			});
+			return F.some<IAdNetworkProvider>(new SdkAdNetwork(
+				network, showing,
+				banners ? new BannerFns(type => sdk.showBanner(type == LORVARELConfig.Banner.Type.Top), sdk.hideBanner) : null,
+				interstitials ? new InterstitialFns(sdk.cacheInterstitial, sdk.showInterstitial) : null,
+				videos ? new IncentivizedFns(sdk.isVideoAvailable, () => {
+					// Completes with whether the video was watched to the end.
+					var watched = new FutureImpl<bool>();
+					sdk.showVideo(completed => {
+						showing.value = false;
+						watched.completeSuccess(completed);
+					});
+					return F.some<Future<bool>>(watched);
+				}) : null
+			));
 		}
 	}
 }

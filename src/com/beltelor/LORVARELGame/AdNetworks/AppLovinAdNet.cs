@@ -1,22 +1,10 @@
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-	class AppLovinAdNet : BaseAdNetworkProvider {
-		AppLovinAdNet(
-			IRxVal<bool> videoInterstitialShowing = null, BannerFns bannerFns = null, InterstitialFns interstitialFns = null, IncentivizedFns incentivizedFns = null
-		) : base(AdNetwork.AppLovin, videoInterstitialShowing, bannerFns, interstitialFns, incentivizedFns) { }
-
+	static class AppLovinAdNet {
 		public static Option<IAdNetworkProvider> apply(LORVARELConfig config) {
-			if (!config.adNetInterstitialsEnabled(_ => _.applovinEnabled)) return F.none<IAdNetworkProvider>();
-
-			AppLovin.sdk.init(config.appLovin.appId);
-			Log.debug("AppLovin initialized with app id " + config.appLovin.appId);
-			var showing = new RxVal<bool>(false);
-			return F.some<IAdNetworkProvider>(new AppLovinAdNet(
-				showing, banners(AppLovin.sdk), interstitials(AppLovin.sdk), videos(AppLovin.sdk, showing)
-			));
+			return SdkAdNetwork.apply(config, _ => _.applovinEnabled, config.appLovin,
+				AdNetwork.AppLovin, AppLovin.sdk, banners: true, interstitials: true, videos: true);
 		}
 	}
 }

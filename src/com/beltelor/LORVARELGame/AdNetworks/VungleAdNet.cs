@@ -1,20 +1,10 @@
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-	class VungleAdNet : BaseAdNetworkProvider {
-		VungleAdNet(
-			IRxVal<bool> videoInterstitialShowing = null, BannerFns bannerFns = null, InterstitialFns interstitialFns = null, IncentivizedFns incentivizedFns = null
-		) : base(AdNetwork.Vungle, videoInterstitialShowing, bannerFns, interstitialFns, incentivizedFns) { }
-
+	static class VungleAdNet {
 		public static Option<IAdNetworkProvider> apply(LORVARELConfig config) {
-			if (!config.adNetInterstitialsEnabled(_ => _.vungleEnabled)) return F.none<IAdNetworkProvider>();
-
-			Vungle.sdk.init(config.vungle.appId);
-			Log.debug("Vungle initialized with app id " + config.vungle.appId);
-			var showing = new RxVal<bool>(false);
-			return F.some<IAdNetworkProvider>(new VungleAdNet(showing, incentivizedFns: videos(Vungle.sdk, showing)));
+			return SdkAdNetwork.apply(config, _ => _.vungleEnabled, config.vungle,
+				AdNetwork.Vungle, Vungle.sdk, banners: false, interstitials: false, videos: true);
 		}
 	}
 }
