@@ -1,7 +1,8 @@
 // The host's part: as Unity's player would, it loads the scene (an object with Main) on a 480x800
 // screen, then turns typed commands into input, each run through the stand-in loop at 60 frames a
 // second. Commands: click NAME (or PATH/NAME, or a settings toggle's text), swipe X1 Y1 X2 Y2
-// (screen pixels, origin bottom left), wait SECONDS, back, show, quit.
+// (screen pixels, origin bottom left), wait SECONDS, back, show (the shown controls; in play the
+// characters, hints and cheese), quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -107,6 +108,10 @@ static class Program {
 		if (camera == null) return;
 		foreach (var mouse in UnityEngine.Object.FindObjectsOfType<Mouse>())
 			Console.WriteLine("  " + mouse.name.Replace("(Clone)", "") + " type " + mouse.charType + " at " + Pixels(camera, mouse.transform.position));
+		foreach (var hand in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.transform.parent?.name == "finger(Clone)"))
+			Console.WriteLine("  finger " + hand.state + " at " + Pixels(camera, hand.transform.position));
+		foreach (var mark in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "X(Clone)"))
+			Console.WriteLine("  X at " + Pixels(camera, mark.transform.position));
 		foreach (var cheese in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>().Where(e => e.GetComponent<MeshFilter>() != null))
 			Console.WriteLine("  cheese " + string.Join(" ", cheese.points.Select(p => Pixels(camera, cheese.transform.TransformPoint(p)))));
 	}

@@ -5,16 +5,17 @@ using UnityEngine;
 public static class MeshGenerator {
 	/// <summary>
 	/// The slab: its top face at z = 0, triangulated by ear clipping so that concave outlines work,
-	/// and its sides down to z = depth. Texture coordinates are the points over textureSize.
+	/// and its sides down to z = depth. Texture coordinates are the points over height, so that
+	/// one texture spans the level whatever is cut off.
 	/// </summary>
-	public static Mesh Cheese(List<Vector2> outline, bool flip, float depth, float textureSize) {
-		var n = outline.Count;
-		var vertices = outline.Select(p => (Vector3)p).ToList();
-		var uv = outline.Select(p => p / textureSize).ToList();
-		var triangles = Triangulate(outline);
+	public static Mesh Cheese(List<Vector2> input, bool flip, float depth, float height) {
+		var n = input.Count;
+		var vertices = input.Select(p => (Vector3)p).ToList();
+		var uv = input.Select(p => p / height).ToList();
+		var triangles = Triangulate(input);
 		for (var i = 0; i < n; i++) {
-			var a = outline[i];
-			var b = outline[(i + 1) % n];
+			var a = input[i];
+			var b = input[(i + 1) % n];
 			var start = vertices.Count;
 			vertices.AddRange(new[] { (Vector3)a, (Vector3)b, new Vector3(b.x, b.y, depth), new Vector3(a.x, a.y, depth) });
 			uv.AddRange(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) });
@@ -24,15 +25,15 @@ public static class MeshGenerator {
 	}
 
 	/// <summary>A strip of the given width outside the outline, at depth z.</summary>
-	public static Mesh Outline(List<Vector2> outline, bool flip, float textureSize, float width, float z) {
-		var n = outline.Count;
+	public static Mesh Outline(List<Vector2> input, bool flip, float textureSize, float width, float z) {
+		var n = input.Count;
 		var vertices = new List<Vector3>();
 		var uv = new List<Vector2>();
 		var triangles = new List<int>();
-		var ccw = Geometry.Area(outline) >= 0;
+		var ccw = Geometry.Area(input) >= 0;
 		for (var i = 0; i < n; i++) {
-			var a = outline[i];
-			var b = outline[(i + 1) % n];
+			var a = input[i];
+			var b = input[(i + 1) % n];
 			var dir = (b - a).normalized;
 			var outward = (ccw ? new Vector2(dir.y, -dir.x) : new Vector2(-dir.y, dir.x)) * width;
 			var start = vertices.Count;
@@ -43,18 +44,18 @@ public static class MeshGenerator {
 		return Build(vertices, uv, triangles, flip);
 	}
 
-	/// <summary>A cut-off piece: its slab and its shadow outline, placed under parent.</summary>
-	public static GameObject CheeseGo(List<Vector2> outline, GameObject parent, Material mat, Material matShadow, float height) {
+	/// <summary>A cut-off piece: its slab and its shadow outline, placed under the cheese.</summary>
+	public static GameObject CheeseGo(List<Vector2> p, GameObject polygon, Material mat, Material matShadow, float height) {
 		var piece = new GameObject("Piece");
-		piece.transform.parent = parent.transform;
+		piece.transform.parent = polygon.transform;
 		piece.transform.localPosition = Vector3.zero;
-		piece.AddComponent<MeshFilter>().mesh = Cheese(outline, false, 1f, height);
+		piece.AddComponent<MeshFilter>().mesh = Cheese(p, false, 1f, height);
 		piece.AddComponent<MeshRenderer>().material = mat;
 
 		var shadow = new GameObject("Shadow");
 		shadow.transform.parent = piece.transform;
 		shadow.transform.localPosition = Vector3.zero;
-		shadow.AddComponent<MeshFilter>().mesh = Outline(outline, false, 1f, 0.05f, -0.01f);
+		shadow.AddComponent<MeshFilter>().mesh = Outline(p, false, 1f, 0.05f, -0.01f);
 		shadow.AddComponent<MeshRenderer>().material = matShadow;
 		return piece;
 	}

@@ -15,6 +15,7 @@ namespace Cheese.Tests {
 			var output = Play("click Play\nclick 1\nclick 1\nshow\nswipe 240 760 240 80\nwait 1.5\nshow\nswipe 0 492 270 492\nwait 3\nshow\nclick Next\nshow");
 			var shows = Shows(output);
 			Assert.Contains("Overlay Text: \"Cut the Cheese!\"", shows[0]);
+			Assert.Contains("finger Cut at", shows[0]);
 			Near(456 * 608, Area(Outline(shows[0])), 1000);
 			Near(228 * 608, Area(Outline(shows[1])), 1000);
 			Assert.Matches("Progress Bar: value 0.6[56]", shows[1]);
@@ -42,6 +43,7 @@ namespace Cheese.Tests {
 			var output = Play("click Play\nclick 1\nclick 1\nswipe 92 760 92 80\nshow\nwait 1.2\nshow");
 			var shows = Shows(output);
 			Assert.Contains("Mouse on cut path", output);
+			Assert.Contains("X at", shows[0]);
 			Assert.DoesNotContain("Overlay Text", shows[0]);
 			Assert.Contains("Overlay Text: \"Cut the Cheese!\"", shows[1]);
 			Near(456 * 608, Area(Outline(shows[1])), 1000);
@@ -78,6 +80,7 @@ namespace Cheese.Tests {
 				"click 3\nclick 1\nshow\nclick Tutorial Screen/Sprite\nshow", Folder(AllOpen()));
 			var shows = Shows(output);
 			Assert.Contains("Overlay Text: \"Tap mouse to rotate\"", shows[0]);
+			Assert.Contains("finger Point at", shows[0]);
 			Assert.DoesNotContain("Overlay Text", shows[1]);
 			Assert.Contains("Overlay Text: \"Tap to jump\"", shows[2]);
 			Assert.DoesNotContain("Overlay Text", shows[3]);
@@ -149,7 +152,7 @@ namespace Cheese.Tests {
 
 		[Fact]
 		public void ScreensAndActionsAreReportedToAnalytics() {
-			var output = Play("click Play\nclick 1\nclick 1\nclick Pause\nclick Menu");
+			var output = Play("wait 0.5\nclick Play\nclick 1\nclick 1\nclick Pause\nclick Menu");
 			var views = output.Split('\n').Where(l => l.Contains("[Analytics SDK] view")).ToArray();
 			Assert.Equal(new[] { "Start", "World Select", "Level Select 1", "Game 1-1", "Level Select 1" }, views.Select(v => v.Substring(21)));
 			Assert.Contains("event ad-network/init/adcolony", output);

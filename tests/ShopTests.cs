@@ -6,7 +6,7 @@ namespace Cheese.Tests {
 	public class ShopTests {
 		[Fact]
 		public void PowerUpsAreBoughtWithCoinsPacksAnswerUnpaidAndVideosPay() {
-			var output = Play("click Shop\nclick 1\nshow\nclick 2\nshow\nclick 7\nshow\nclick No\nclick 11\nshow",
+			var output = Play("wait 0.5\nclick Shop\nclick 1\nshow\nclick 2\nshow\nclick 7\nshow\nclick No\nclick 11\nshow",
 				Folder(Progress(coins: 120)));
 			var shows = Shows(output);
 			Assert.Contains("Current coins: \"20\"", shows[0]);

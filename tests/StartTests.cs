@@ -19,7 +19,7 @@ namespace Cheese.Tests {
 		[Fact]
 		public void TheStartScreenPlaysOpensTheShopMutesLinksAndQuits() {
 			var folder = Folder();
-			var output = Play("click Sound\nclick Rate\nclick More Games\nclick Logo\nshow\nclick Seed\nshow\n" +
+			var output = Play("wait 0.5\nclick Sound\nclick Rate\nclick More Games\nclick Logo\nshow\nclick Seed\nshow\n" +
 				"click Shop\nshow\nback\nclick Play\nshow\nback\nback", folder);
 			var shows = Shows(output);
 			Assert.Contains("Sound: sprite no_sound_button", shows[0]);
