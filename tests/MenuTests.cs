@@ -7,18 +7,16 @@ namespace Cheese.Tests {
 	public class MenuTests {
 		[Fact]
 		public void WorldSelectOpensOnlyTheWorldsTheStarsAllow() {
-			var output = Play("click Play\nshow\nclick 2\nshow\nclick 1\nshow", Folder(Progress(won: "1-1:3 1-2:3 1-3:3 1-4:1")));
+			var output = Play("click Play\nshow\nclick 3\nshow\nclick 2\nshow", Folder(Progress(won: "1-1:3 1-2:3 1-3:3 1-4:1")));
 			var shows = Shows(output);
 			Assert.Contains("Total Stars: \"Total: 10\"", shows[0]);
 			Assert.Contains("Background: sprite world_select2\n", shows[0]);
 			Assert.Contains("Background: sprite world_select3 - locked", shows[0]);
 			Assert.Contains("Need Stars: \"25\"", shows[0]);
 			Assert.Equal(4, Regex.Matches(shows[0], "- locked").Count);
-			Assert.StartsWith("Screen: LevelSelectScreen", shows[1]);
+			Assert.StartsWith("Screen: WorldSelectScreen", shows[1]);
+			Assert.StartsWith("Screen: LevelSelectScreen", shows[2]);
 			Assert.Contains("view Level Select 2", output);
-
-			output = Play("click Play\nclick 3\nshow", Folder(Progress(won: "1-1:3 1-2:3 1-3:3 1-4:1")));
-			Assert.StartsWith("Screen: WorldSelectScreen", Shows(output)[0]);
 		}
 
 		[Fact]
