@@ -104,11 +104,16 @@ public class dfControl : MonoBehaviour {
 	public bool Tap() {
 		if (!IsShown) return false;
 		var args = new dfMouseEventArgs();
-		MouseDown?.Invoke(this, args);
-		Signal("OnMouseDown", args);
-		MouseUp?.Invoke(this, args);
-		Signal("OnMouseUp", args);
-		for (var c = this; c != null; c = c.Parent) c.Click?.Invoke(c, args);
+		// As in Unity, a handler's exception is logged and the game goes on.
+		try {
+			MouseDown?.Invoke(this, args);
+			Signal("OnMouseDown", args);
+			MouseUp?.Invoke(this, args);
+			Signal("OnMouseUp", args);
+			for (var c = this; c != null; c = c.Parent) c.Click?.Invoke(c, args);
+		} catch (Exception e) {
+			Debug.LogException(e);
+		}
 		return true;
 	}
 

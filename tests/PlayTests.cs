@@ -29,6 +29,14 @@ namespace Cheese.Tests {
 		}
 
 		[Fact]
+		public void AMouseBouncesOffACutEdge() {
+			// The mouse of 1-1 is right of the cut when it is made, then heads left for the cut edge.
+			var shows = Shows(Play("click Play\nclick 1\nclick 1\nwait 7.5\nswipe 300 760 300 80\nwait 10\nshow\nwait 2.5\nshow"));
+			string x(string show) => Regex.Match(show, @"mouse type 1 at \((\d+),").Groups[1].Value;
+			Assert.NotEqual(x(shows[0]), x(shows[1]));
+		}
+
+		[Fact]
 		public void ProgressIsSavedAcrossARestart() {
 			var folder = Folder();
 			Play(winOneOne, folder);
@@ -145,7 +153,7 @@ namespace Cheese.Tests {
 			var output = Play(PlayTests.winOneOne + "wait 1.5\nshow\nclick Yes\nshow", Folder(prefs: "\"rate-wins\": \"2\""));
 			var shows = Shows(output);
 			Assert.Contains("Text: \"Enjoying the game? Please rate it!\"", shows[1]);
-			Assert.Contains("Open URL: https://store.example/apps/slice-the-cheese", output);
+			Assert.Contains("Open URL: https://store.example/apps/rate", output);
 			Assert.DoesNotContain("Enjoying", shows[2]);
 			Assert.Contains("Last manual interstitial shown at", output);
 		}

@@ -15,7 +15,7 @@ namespace Cheese.Tests {
 			Assert.Contains("Current coins: \"20\"", shows[1]);
 			Assert.DoesNotContain("event Buy powerup/slow_time_extra", output);
 			Assert.Contains("Text: \"Your purchase has failed. Please try again later\"", shows[2]);
-			Assert.Contains("purchaseConsumableProduct com.beltelor.slicethecheese.inapp.coins_pack_1000", output);
+			Assert.Contains("purchaseConsumableProduct " + Store.Data.COINS[0].id, output);
 			Assert.DoesNotContain("Dialog", shows[3]);
 			Assert.Contains("Current coins: \"320\"", shows[3]);
 		}

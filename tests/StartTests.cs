@@ -1,4 +1,5 @@
 using System.Linq;
+using com.beltelor.LORVARELGame;
 using Xunit;
 using static Cheese.Tests.Session;
 
@@ -9,7 +10,7 @@ namespace Cheese.Tests {
 			var output = Play("wait 0.5\nshow");
 			Assert.Contains("  More Games", Shows(output)[0]);
 			Assert.Contains("  Rate", Shows(output)[0]);
-			Assert.Contains("Configuration loaded from http://1.config.game-studio.example/configs/slice-the-cheese.json", output);
+			Assert.Contains("Configuration loaded from " + LORVARELSettings.configurationUrls[0], output);
 			foreach (var line in new[] { "AdMob banners initialized.", "AdMob interstitials initialized.", "Chartboost incentivized initialized.",
 				"Vungle incentivized initialized.", "AdColony interstitials initialized." })
 				Assert.Contains(line, output);
@@ -23,7 +24,7 @@ namespace Cheese.Tests {
 				"click Shop\nshow\nback\nclick Play\nshow\nback\nback", folder);
 			var shows = Shows(output);
 			Assert.Contains("Sound: sprite no_sound_button", shows[0]);
-			Assert.Contains("Open URL: https://store.example/apps/slice-the-cheese", output);
+			Assert.Contains("Open URL: https://store.example/apps/rate", output);
 			Assert.Contains("Open URL: https://games.example/more", output);
 			Assert.Contains("[ ] Seed", shows[0]);
 			Assert.Contains("[x] Seed", shows[1]);
@@ -38,8 +39,8 @@ namespace Cheese.Tests {
 		[Fact]
 		public void TheConfigurationUrlsAreTriedInTurn() {
 			var output = Play("wait 1\nshow", proxy: "http://127.0.0.1:" + FailingFirstProxy());
-			Assert.Contains("Configuration from http://1.config.game-studio.example/configs/slice-the-cheese.json failed: 503", output);
-			Assert.Contains("Configuration loaded from http://2.config.game-studio.example/configs/slice-the-cheese.json", output);
+			Assert.Contains("Configuration from " + LORVARELSettings.configurationUrls[0] + " failed: 503", output);
+			Assert.Contains("Configuration loaded from " + LORVARELSettings.configurationUrls[1], output);
 			Assert.Contains("  Rate", Shows(output)[0]);
 		}
 	}

@@ -128,6 +128,7 @@ namespace UnityEngine {
 				foreach (var edge in EdgeCollider2D.all.Where(e => Live(e) && e.gameObject != body.gameObject)) {
 					// Flying bodies pass over obstacles.
 					if (body.gameObject.layer == 9 && edge.gameObject.layer == 10) continue;
+					Vector2? contact = null;
 					for (var i = 0; i < edge.points.Length - 1; i++) {
 						Vector2 a = edge.transform.TransformPoint(edge.points[i]);
 						Vector2 b = edge.transform.TransformPoint(edge.points[i + 1]);
@@ -139,11 +140,14 @@ namespace UnityEngine {
 						if (d >= r || d < 1e-6f) continue;
 						var normal = (c - q) / d;
 						t.position = new Vector3(q.x + normal.x * r, q.y + normal.y * r, t.position.z);
-						now.Add((body, edge));
-						if (touching.Contains((body, edge))) continue;
-						var hit = new Collision2D { contacts = new[] { new ContactPoint2D { normal = normal } } };
-						foreach (var m in body.gameObject.components.OfType<MonoBehaviour>().ToList()) Engine.Call(m, "OnCollisionEnter2D", hit);
+						contact ??= normal;
 					}
+					// One call per body and collider when they start touching, however many segments meet.
+					if (contact == null) continue;
+					now.Add((body, edge));
+					if (touching.Contains((body, edge))) continue;
+					var hit = new Collision2D { contacts = new[] { new ContactPoint2D { normal = contact.Value } } };
+					foreach (var m in body.gameObject.components.OfType<MonoBehaviour>().ToList()) Engine.Call(m, "OnCollisionEnter2D", hit);
 				}
 			}
 			touching = now;

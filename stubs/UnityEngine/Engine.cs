@@ -29,10 +29,11 @@ namespace UnityEngine {
 						null, args.Select(a => a.GetType()).ToArray(), null);
 				methods[key] = m;
 			}
+			// As in Unity, an exception is logged and the frame goes on.
 			try {
 				m?.Invoke(c, args);
 			} catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Debug.LogException(e.InnerException);
 			}
 		}
 
@@ -104,7 +105,17 @@ namespace UnityEngine {
 		static void Advance(Coroutine c) {
 			while (!c.done) {
 				var routine = c.routines.Peek();
-				if (!routine.MoveNext()) {
+				bool more;
+				try {
+					more = routine.MoveNext();
+				} catch (Exception e) {
+					// A coroutine that threw ends, as in Unity.
+					Debug.LogException(e);
+					c.done = true;
+					coroutines.Remove(c);
+					return;
+				}
+				if (!more) {
 					c.routines.Pop();
 					if (c.routines.Count == 0) {
 						c.done = true;
@@ -221,6 +232,7 @@ namespace UnityEngine {
 		public static bool isDebugBuild => true;
 		public static void Log(object message) => Console.WriteLine(message);
 		public static void LogError(object message) => Console.WriteLine("ERROR: " + message);
+		public static void LogException(Exception exception) => LogError(exception);
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
