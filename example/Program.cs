@@ -103,6 +103,8 @@ static class Program {
 			if (c.Opacity < 1) details.Add("opacity " + c.Opacity.ToString("0.0"));
 			Console.WriteLine("  " + c.name + (details.Count > 0 ? ": " + string.Join(", ", details) : ""));
 		}
+		foreach (var music in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
+			Console.WriteLine("  music " + music.clip.name);
 		foreach (var toggle in Host.toggles) Console.WriteLine("  [" + (toggle.Value ? "x" : " ") + "] " + toggle.Key);
 		var camera = Camera.main;
 		if (camera == null) return;

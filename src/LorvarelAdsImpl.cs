@@ -42,6 +42,8 @@ public partial class LorvarelAdsImpl : LORVARELAds {
 
   // Internal status.
   bool midGameInterstitialsRunning;
+  // Set while a mid-game coroutine lives, which it does until its current wait ends after a stop.
+  bool midGameLoopAlive;
   int lastManualInterstitial;
   int lastInterstitial;
 
@@ -269,8 +271,9 @@ public partial class LorvarelAdsImpl : LORVARELAds {
   }
 
   public bool startMidgameInterstitials() {
-    // Returns true while a loop is already running, so a second coroutine is not started.
-    if (midGameInterstitialsRunning) return true;
+    // A loop that is running, or stopped but still in its wait, carries on, so a second coroutine
+    // is not started.
+    if (midGameLoopAlive) return midGameInterstitialsRunning = true;
     midGameInterstitials.each(mg => {
       ASync.StartCoroutine(midgameInterstitialsEnumerator(mg));
     });
@@ -279,15 +282,14 @@ public partial class LorvarelAdsImpl : LORVARELAds {
 
   /// <summary>
   /// Only clears the flag. The running coroutine ends after its current wait, so restarting inside
-  /// that window returns true without starting a new loop.
+  /// that window lets it carry on and returns true without starting a new loop.
   /// </summary>
   public void stopMidgameInterstitials() { midGameInterstitialsRunning = false; }
 
   IEnumerator midgameInterstitialsEnumerator(LORVARELConfig.Interstitials.Midgame mg) {
     var counter = 1f;
-    // This flag is set only once the coroutine first runs, which is after the guard in
-    // startMidgameInterstitials has already been passed.
-    midGameInterstitialsRunning = true;
+    // Set as the coroutine first runs, which StartCoroutine does at once.
+    midGameLoopAlive = midGameInterstitialsRunning = true;
     while (midGameInterstitialsRunning) {
       // The wait grows each round until it is capped. For example, periodS 60, multiplier 1 and
       // maxPeriodS 180 give waits of 60, 120, 180, 180 and so on.
@@ -302,6 +304,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
         counter += 1;
       }
     }
+    midGameLoopAlive = false;
     Log.debug("Stopping midgame interstitial as requested: counter=" + counter);
   }
 }

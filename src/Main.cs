@@ -1,5 +1,6 @@
 using System;
 using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELLib.Concurrent;
 using Store;
 using UnityEngine;
 using Views;
@@ -57,7 +58,7 @@ public class Main : MonoBehaviour {
 		sm.AddScreen(shopScreen = new ShopScreen());
 		ShowStart();
 
-		LORVARELGame.instance.ads.onSuccess(ads => ads.showStartInterstitial());
+		if (!stats.adFree) Ads(ads => ads.showStartInterstitial());
 		IAP.init(Settings.PUBLIC_KEY);
 		RequestProductData();
 	}
@@ -73,9 +74,16 @@ public class Main : MonoBehaviour {
 		});
 	}
 
+	/// <summary>Quits once the quit interstitial has had its delay, at once when none is scheduled.</summary>
 	void Quit() {
-		Ads(ads => ads.showQuitInterstitial());
-		Application.Quit();
+		var scheduled = false;
+		if (!stats.adFree) Ads(ads => scheduled = ads.showQuitInterstitial());
+		if (!scheduled) {
+			Application.Quit();
+			return;
+		}
+		LORVARELGame.instance.configuration.onSuccess(config =>
+			config.interstitials.flatMap(i => i.quitDelay).each(delay => ASync.WithDelay(delay, Application.Quit)));
 	}
 
 	void ShowWorlds() {
@@ -102,7 +110,7 @@ public class Main : MonoBehaviour {
 
 	void Play(int world, int level) {
 		sm.ShowScreen(() => gameScreen.Init(() => ShowLevels(world), world, level, () => Next(world, level)));
-		Ads(ads => ads.startMidgameInterstitials());
+		if (!stats.adFree) Ads(ads => ads.startMidgameInterstitials());
 	}
 
 	/// <summary>After a world's last level comes the next world's level select, when it is open.</summary>

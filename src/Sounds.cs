@@ -38,4 +38,14 @@ public static class Sounds {
 			source.Play();
 		}
 	}
+
+	/// <summary>The music stops while muted and plays on again when not.</summary>
+	public static void FollowMuted() {
+		var source = Source(ref music, "Music");
+		if (Muted) {
+			source.Stop();
+		} else if (!source.isPlaying) {
+			source.Play();
+		}
+	}
 }

@@ -61,12 +61,17 @@ namespace Cheese.Tests {
 			ads.startMidgameInterstitials();
 			Wait(3.2f);
 			Assert.Equal(2, Shown().Length);
+			// Left and entered again within the wait: the loop carries on alone.
+			ads.stopMidgameInterstitials();
+			ads.startMidgameInterstitials();
+			Wait(3.2f);
+			Assert.Equal(3, Shown().Length);
 			ads.stopMidgameInterstitials();
 			Wait(6.5f);
-			Assert.Equal(2, Shown().Length);
+			Assert.Equal(3, Shown().Length);
 			ads.showQuitInterstitial();
 			Wait(0.1f);
-			Assert.Equal(3, Shown().Length);
+			Assert.Equal(4, Shown().Length);
 		}
 
 		[Fact]
@@ -76,6 +81,15 @@ namespace Cheese.Tests {
 			var banner = output.IndexOf("[AdMob SDK] showBanner");
 			Assert.InRange(banner, 0, worlds);
 			Assert.InRange(output.IndexOf("[AdMob SDK] hideBanner"), worlds, output.LastIndexOf("view Start"));
+		}
+
+		[Fact]
+		public void AdFreePlayersGetNoInterstitialsAndQuitAtOnce() {
+			var output = Session.Play("wait 2.5\nclick Play\nclick 1\nclick 1\nclick Pause\nclick Menu\nback\nback\nback",
+				Session.Folder(Session.Progress().Replace("\"adFree\":false", "\"adFree\":true")));
+			Assert.DoesNotContain("Trying to select Ad Network for interstitial", output);
+			Assert.DoesNotContain("Waiting for midgame interstitial", output);
+			Assert.EndsWith("The game quit.\n", output);
 		}
 
 		[Fact]

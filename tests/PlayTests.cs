@@ -110,7 +110,9 @@ namespace Cheese.Tests {
 			Assert.NotEqual(mouse(shows[1]), mouse(shows[2]));
 			Assert.Contains("Pause Screen", shows[3]);
 			Assert.DoesNotContain("Pause Screen", shows[4]);
+			Assert.Contains("music Monkeys Spinning Monkeys", shows[4]);
 			Assert.Contains("Sound: sprite no_sound_button", shows[5]);
+			Assert.DoesNotContain("music", shows[5]);
 			Assert.Contains("Overlay Text: \"Cut the Cheese!\"", shows[6]);
 			Assert.DoesNotContain("Pause Screen", shows[6]);
 			Assert.StartsWith("Screen: LevelSelectScreen", shows[7]);
@@ -153,6 +155,7 @@ namespace Cheese.Tests {
 			var output = Play(PlayTests.winOneOne + "wait 1.5\nshow\nclick Yes\nshow", Folder(prefs: "\"rate-wins\": \"2\""));
 			var shows = Shows(output);
 			Assert.Contains("Text: \"Enjoying the game? Please rate it!\"", shows[1]);
+			Assert.Contains("No: \"No, thanks\"", shows[1]);
 			Assert.Contains("Open URL: https://store.example/apps/rate", output);
 			Assert.DoesNotContain("Enjoying", shows[2]);
 			Assert.Contains("Last manual interstitial shown at", output);

@@ -21,7 +21,7 @@ namespace Cheese.Tests {
 		public void TheStartScreenPlaysOpensTheShopMutesLinksAndQuits() {
 			var folder = Folder();
 			var output = Play("wait 0.5\nclick Sound\nclick Rate\nclick More Games\nclick Logo\nshow\nclick Seed\nshow\n" +
-				"click Shop\nshow\nback\nclick Play\nshow\nback\nback", folder);
+				"click Shop\nshow\nback\nclick Play\nshow\nback\nback\nwait 1.5", folder);
 			var shows = Shows(output);
 			Assert.Contains("Sound: sprite no_sound_button", shows[0]);
 			Assert.Contains("Open URL: https://store.example/apps/rate", output);
@@ -30,10 +30,14 @@ namespace Cheese.Tests {
 			Assert.Contains("[x] Seed", shows[1]);
 			Assert.StartsWith("Screen: ShopScreen", shows[2]);
 			Assert.StartsWith("Screen: WorldSelectScreen", shows[3]);
-			Assert.Contains("Show quit interstitial:Some(0)", output);
+			// The quit waits for the quit interstitial's delay of one second.
+			var quit = output.IndexOf("Show quit interstitial:Some(1)");
+			Assert.Matches("Trying to select Ad Network for interstitial|Last interstitial shown at", output.Substring(quit));
 			Assert.EndsWith("The game quit.\n", output);
 
-			Assert.Contains("Sound: sprite no_sound_button", Shows(Play("show", folder))[0]);
+			shows = Shows(Play("show\nclick Play\nclick 1\nback\nback\nclick Sound\nshow", folder));
+			Assert.Contains("Sound: sprite no_sound_button", shows[0]);
+			Assert.Contains("music Monkeys Spinning Monkeys", shows[1]);
 		}
 
 		[Fact]

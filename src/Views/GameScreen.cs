@@ -445,6 +445,7 @@ namespace Views
         {
             stats.muted = !stats.muted;
             stats.SaveState();
+            Sounds.FollowMuted();
             updateMuteSkin();
         }
 

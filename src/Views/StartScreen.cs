@@ -58,6 +58,7 @@ namespace Views {
             // Saved at once so the mute choice persists across sessions.
             stats.muted = !stats.muted;
             stats.SaveState();
+            Sounds.FollowMuted();
             updateMuteSkin();
         }
 
