@@ -16,7 +16,8 @@ public static class Geometry {
 		var r = a2 - a1;
 		var s = b2 - b1;
 		var denom = Cross(r, s);
-		if (Mathf.Abs(denom) < 1e-10f) {
+		// Relative to the lengths, so that float noise on collinear segments reads as parallel.
+		if (Mathf.Abs(denom) < 1e-5f * r.magnitude * s.magnitude) {
 			return null;
 		}
 		var t = Cross(b1 - a1, s) / denom;

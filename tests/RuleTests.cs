@@ -18,6 +18,9 @@ namespace Cheese.Tests {
 			Assert.Equal(new Vector2(1, 0), Geometry.Intersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 0), new Vector2(1, 1)));
 			Assert.Null(Geometry.Intersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1)));
 			Assert.Null(Geometry.Intersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(2, -1), new Vector2(2, 1)));
+			// Steps of one straight swipe lie on one line and never cross.
+			Vector2 a = new Vector2(-0.6f, 1.6f), d = new Vector2(0.1f, -0.3f);
+			Assert.Null(Geometry.Intersection(a, a + d, a + d + d, a + d + d + d));
 			var square = Poly(0, 0, 2, 0, 2, 2, 0, 2);
 			Assert.Equal(4, Geometry.Area(square));
 			square.Reverse();
