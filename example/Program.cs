@@ -1,8 +1,8 @@
 // The host's part: as Unity's player would, it loads the scene (an object with Main) on a 480x800
 // screen, then turns typed commands into input, each run through the stand-in loop at 60 frames a
 // second. Commands: click NAME (or PATH/NAME, or a settings toggle's text), swipe X1 Y1 X2 Y2
-// (screen pixels, origin bottom left), wait SECONDS, back, show (the shown controls; in play the
-// characters, hints and cheese), quit.
+// (screen pixels, origin bottom left), wait SECONDS, back, show (the shown controls and the music;
+// in play the characters, hints and cheese), quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
