@@ -143,11 +143,10 @@ namespace Cheese.Tests {
 		}
 
 		[Fact]
-		public void AMissingLevelFallsBackToTheFirst() {
-			var output = Play("click Play\nclick 1\nclick 3\nshow", Folder(Progress(won: "1-1:3 1-2:3")));
-			Assert.Contains("Level not found: 1-3", output);
-			Assert.Contains("cheese (12,112) (468,112) (468,720) (12,720) (12,112)", Shows(output)[0]);
-			Assert.Contains("mouse type 1 at (92,643)", Shows(output)[0]);
+		public void EveryLevelOnOfferHasItsOutline() {
+			var levels = new LevelReader().levels;
+			foreach (var name in from w in Enumerable.Range(1, 6) from l in Enumerable.Range(1, 15) select w + "-" + l)
+				Assert.True(levels.ContainsKey(name) && levels[name].SelectSingleNode("./path[@Color='#000000']") != null, name);
 		}
 
 		[Fact]
