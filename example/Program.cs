@@ -1,8 +1,8 @@
 // The host's part: as Unity's player would, it loads the scene (an object with Main) on a 480x800
 // screen, then turns typed commands into input, each run through the stand-in loop at 60 frames a
 // second. Commands: click NAME (or PATH/NAME, or a settings toggle's text), swipe X1 Y1 X2 Y2
-// (screen pixels, origin bottom left), wait SECONDS, back, show (the shown controls and the music;
-// in play the characters, hints and cheese), quit.
+// (screen pixels, origin bottom left), wait SECONDS, back, show (the shown controls, the music and
+// the table's texture; in play the characters, hints, baits and the textured cheese), quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -105,6 +105,8 @@ static class Program {
 		}
 		foreach (var music in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
 			Console.WriteLine("  music " + music.clip.name);
+		var table = global::Main.backgroundTable?.renderer.material.mainTexture;
+		if (table != null) Console.WriteLine("  table " + table.name);
 		foreach (var toggle in Host.toggles) Console.WriteLine("  [" + (toggle.Value ? "x" : " ") + "] " + toggle.Key);
 		var camera = Camera.main;
 		if (camera == null) return;
@@ -112,10 +114,11 @@ static class Program {
 			Console.WriteLine("  " + mouse.name.Replace("(Clone)", "") + " type " + mouse.charType + " at " + Pixels(camera, mouse.transform.position));
 		foreach (var hand in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.transform.parent?.name == "finger(Clone)"))
 			Console.WriteLine("  finger " + hand.state + " at " + Pixels(camera, hand.transform.position));
-		foreach (var mark in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "X(Clone)"))
-			Console.WriteLine("  X at " + Pixels(camera, mark.transform.position));
+		foreach (var mark in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name is "X(Clone)" or "mouse_bait(Clone)" or "cat_bait(Clone)"))
+			Console.WriteLine("  " + mark.name.Replace("(Clone)", "") + " at " + Pixels(camera, mark.transform.position));
 		foreach (var cheese in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>().Where(e => e.GetComponent<MeshFilter>() != null))
-			Console.WriteLine("  cheese " + string.Join(" ", cheese.points.Select(p => Pixels(camera, cheese.transform.TransformPoint(p)))));
+			Console.WriteLine("  cheese " + string.Join(" ", cheese.points.Select(p => Pixels(camera, cheese.transform.TransformPoint(p)))) +
+				", texture " + cheese.renderer.material.mainTexture?.name);
 	}
 
 	static string Pixels(Camera camera, Vector3 world) {

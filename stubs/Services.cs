@@ -10,11 +10,20 @@ public static class AdColony {
 	public static event Action<bool, string, int> OnV4VCResult;
 	public static event Action OnVideoStarted;
 	public static event Action<bool> OnVideoFinished;
+	static readonly HashSet<string> readyZones = new HashSet<string>();
 
 	public static void Configure(string appVersion, string appId, string[] zoneIds) {
 		AdSdk.Record("AdColony", "Configure " + appId);
-		OnAdAvailabilityChange?.Invoke(true, zoneIds[0]);
+		SetVideoAvailable(zoneIds[0], true);
 	}
+
+	/// <summary>Host-facing: a zone's video is ready or not, reported as the SDK reports it.</summary>
+	public static void SetVideoAvailable(string zoneId, bool available) {
+		if (available) readyZones.Add(zoneId); else readyZones.Remove(zoneId);
+		OnAdAvailabilityChange?.Invoke(available, zoneId);
+	}
+
+	public static bool IsVideoAvailable(string zoneId) => readyZones.Contains(zoneId);
 
 	public static void ShowVideoAd() {
 		AdSdk.Record("AdColony", "ShowVideoAd");

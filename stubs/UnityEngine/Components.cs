@@ -39,6 +39,7 @@ namespace UnityEngine {
 		readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		public void SetTexture(int id, Texture texture) { textures[id] = texture; }
+		public Texture mainTexture => textures.TryGetValue(Shader.PropertyToID("_MainTex"), out var texture) ? texture : null;
 		public void SetFloat(int id, float value) { floats[id] = value; }
 	}
 
