@@ -226,7 +226,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     // Stops at the first network that succeeds, when the enumerator runs out, or after maxTries
     // attempts. The enumerator is shared and never reset, so the next call resumes where this one
     // stopped and rotates through the networks.
-    while (ret.isEmpty && networks.MoveNext() && i < maxTries) {
+    while (ret.isEmpty && i < maxTries && networks.MoveNext()) {
       i++;
       var network = networks.Current;
       Log.debug(String.Format("Ad Network selection try {0} for {1}: {2}", i, purpose, network));

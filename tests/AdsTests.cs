@@ -40,13 +40,15 @@ namespace Cheese.Tests {
 		public void NetworksTakeTurnsForBannersAndInterstitials() {
 			var ads = Ads("\"manual\":{\"cooldown\":0,\"delay\":0}");
 			for (var i = 0; i < 3; i++) {
+				// With no video ready, AdColony gives its turn to the next network.
+				AdColony.SetVideoAvailable("", i < 2);
 				Wait(1.1f);
 				ads.showInterstitial();
 			}
 			Assert.True(ads.showBanner());
 			ads.hideBanner();
 			ads.showBanner();
-			Assert.Equal(new[] { "AdColony.ShowVideoAd", "AdMob.showInterstitial", "AdColony.ShowVideoAd", "AdMob.showBanner", "AppLovin.showBanner" }, Shown());
+			Assert.Equal(new[] { "AdColony.ShowVideoAd", "AdMob.showInterstitial", "AdMob.showInterstitial", "AdMob.showBanner", "AppLovin.showBanner" }, Shown());
 			Assert.Contains("AdMob.hideBanner", AdSdk.calls);
 		}
 

@@ -35,8 +35,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var interstitialFns = new InterstitialFns(
                 refreshInterstitial: delegate { },
                 showInterstitial: () => {
-                    // Reports success as soon as the video is requested. Availability from
-                    // OnAdAvailabilityChange is only logged, never checked here.
+                    // Without a video ready in the zone it fails, so the next network is tried.
+                    if (!AdColony.IsVideoAvailable(config.adColony.zoneId)) return false;
                     AdColony.ShowVideoAd();
                     return true;
                 }
