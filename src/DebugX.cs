@@ -3,8 +3,7 @@ using UnityEngine;
 public class DebugX : MonoBehaviour
 {
     /// <summary>
-    /// Only the four edges of the +z face are drawn; the remaining corners are computed but never
-    /// used.
+    /// The twelve edges: the +z face, the -z face and the four that join them.
     /// </summary>
     public static void DrawCube(Vector3 pos, Color col, Vector3 scale)
     {
@@ -24,6 +23,14 @@ public class DebugX : MonoBehaviour
         Debug.DrawLine(p[1], p[2], col);
         Debug.DrawLine(p[2], p[3], col);
         Debug.DrawLine(p[3], p[0], col);
+        Debug.DrawLine(p[4], p[5], col);
+        Debug.DrawLine(p[5], p[6], col);
+        Debug.DrawLine(p[6], p[7], col);
+        Debug.DrawLine(p[7], p[4], col);
+        Debug.DrawLine(p[0], p[4], col);
+        Debug.DrawLine(p[1], p[5], col);
+        Debug.DrawLine(p[2], p[6], col);
+        Debug.DrawLine(p[3], p[7], col);
     }
 
     public static void DrawRect(Rect rect, Color col)

@@ -29,7 +29,7 @@ public class Game {
 
 		mesh = new Mesh();
 		mat = Resources.Load<Material>("Materials/Cheese");
-		mat.SetTexture(0, Resources.Load<Texture>("Textures/cheese_" + Stats.CheeseColor(world) + "_diffuse"));
+		mat.SetTexture(Shader.PropertyToID("_MainTex"), Resources.Load<Texture>("Textures/cheese_" + Stats.CheeseColor(world) + "_diffuse"));
 		matShadow = Resources.Load<Material>("Materials/Shadow");
 		matShadow.color = Stats.OutlineColor(world);
 
@@ -450,6 +450,7 @@ public class Game {
 
 					if (state != 2) {
 						StopCutting();
+						state = -1;
 						if (intersection != null) {
 							CancelCut((Vector2) intersection);
 						}
@@ -942,12 +943,17 @@ public class Game {
 			}
 		}
 
-		mouseToy = ResourceLoader.Instantiate("mouse_bait", polygon);
+		var toy = mouseToy = ResourceLoader.Instantiate("mouse_bait", polygon);
 		mouseToy.transform.localPosition = pos;
 		Go.defaultEaseType = GoEaseType.CubicIn;
 		mouseToy.transform.scaleFrom(0.3f, mouseToy.transform.localScale * 0.1f);
 
 		yield return new WaitForSeconds(seconds);
+		// A cut may have taken this bait and a new one been placed since.
+		if (mouseToy != toy) {
+			yield break;
+		}
+
 		if (mouseToy) {
 			UnityEngine.Object.Destroy(mouseToy);
 		}
@@ -964,12 +970,17 @@ public class Game {
 			}
 		}
 
-		catToy = ResourceLoader.Instantiate("cat_bait", polygon);
+		var toy = catToy = ResourceLoader.Instantiate("cat_bait", polygon);
 		catToy.transform.localPosition = pos;
 		Go.defaultEaseType = GoEaseType.CubicIn;
 		catToy.transform.scaleFrom(0.3f, catToy.transform.localScale * 0.1f);
 
 		yield return new WaitForSeconds(seconds);
+		// A cut may have taken this bait and a new one been placed since.
+		if (catToy != toy) {
+			yield break;
+		}
+
 		if (catToy) {
 			UnityEngine.Object.Destroy(catToy);
 		}

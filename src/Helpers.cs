@@ -158,7 +158,7 @@ public static class Helpers {
 					string path = elementcfg.getString("path");
 
 					dfControl control = GetControlByPath(root, path);
-					if (control == null) return;
+					if (control == null) continue;
 
 					IConfig rectcfg = elementcfg.getSubConfig("rect");
 					RectConfig(control, rectcfg);

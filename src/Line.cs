@@ -59,6 +59,11 @@ public class Line : MonoBehaviour
 		for(var i = 0; i < count; ++i)
 		{			
 			indices[i * 6] = i * 4;
+			indices[i * 6 + 1] = i * 4 + 1;
+			indices[i * 6 + 2] = i * 4 + 2;
+			indices[i * 6 + 3] = i * 4;
+			indices[i * 6 + 4] = i * 4 + 2;
+			indices[i * 6 + 5] = i * 4 + 3;
 		}
 		
 		// Cleared first so the old triangles never index past a shorter vertex array.

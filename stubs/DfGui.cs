@@ -82,9 +82,8 @@ public class dfControl : MonoBehaviour {
 	/// <summary>Host-facing: whether this control can be seen and tapped now.</summary>
 	public bool IsShown {
 		get {
-			// A modal holds the input while it is shown.
-			var modal = dfGUIManager.modals.FirstOrDefault(m => m && m.gameObject.activeInHierarchy);
-			if (modal != null && !IsWithin(modal)) return false;
+			// A modal holds the input until it is popped.
+			if (dfGUIManager.modals.Count > 0 && !IsWithin(dfGUIManager.modals.Peek())) return false;
 			for (var t = transform; t != null; t = t.parent) {
 				if (!t.gameObject.activeInHierarchy) return false;
 				var c = t.GetComponent<dfControl>();

@@ -28,9 +28,11 @@ namespace Cheese.Tests {
 			Assert.Contains("  5\n", shows[0]);
 			Assert.Contains("  6: opacity 0.3", shows[0]);
 			Assert.Contains("Story: sprite story_button", shows[0]);
+			Assert.Contains("  table table_wood\n", shows[0]);
 			Assert.StartsWith("Screen: LevelSelectScreen", shows[1]);
 			Assert.Contains("view Level Select 2", output);
 			Assert.DoesNotContain("Story", shows[2]);
+			Assert.Contains("  table table_blue\n", shows[2]);
 		}
 
 		[Fact]

@@ -16,6 +16,7 @@ namespace Cheese.Tests {
 			var shows = Shows(output);
 			Assert.Contains("Overlay Text: \"Cut the Cheese!\"", shows[0]);
 			Assert.Contains("finger Cut at", shows[0]);
+			Assert.Contains("texture cheese_yellow_diffuse", shows[0]);
 			Near(456 * 608, Area(Outline(shows[0])), 1000);
 			Near(228 * 608, Area(Outline(shows[1])), 1000);
 			Assert.Matches("Progress Bar: value 0.6[56]", shows[1]);
@@ -72,11 +73,14 @@ namespace Cheese.Tests {
 		[Fact]
 		public void AnObstacleStopsACut() {
 			// Level 6-1: two walls across the middle, a mouse that eats them below.
-			var output = Play("click Play\nclick 6\nclick 1\nswipe 300 780 300 80\nwait 1.5\nshow\nswipe 420 780 420 80\nwait 1.5\nshow",
+			var output = Play("click Play\nclick 6\nclick 1\nswipe 300 780 300 80\nshow\nwait 1.5\nshow\nswipe 420 780 420 80\nwait 1.5\nshow",
 				Folder(AllOpen()));
 			var shows = Shows(output);
-			Near(456 * 608, Area(Outline(shows[0])), 1000);
-			Assert.True(Area(Outline(shows[1])) < 456 * 608 - 10000);
+			// The swipe stays stopped while held: no new cut at the second wall, no tap on the mouse.
+			Assert.Single(Regex.Matches(shows[0], "X at"));
+			Assert.Contains("mouse3 type 3", shows[0]);
+			Near(456 * 608, Area(Outline(shows[1])), 1000);
+			Assert.True(Area(Outline(shows[2])) < 456 * 608 - 10000);
 			Assert.DoesNotContain("Mouse on cut path", output);
 		}
 
@@ -140,6 +144,15 @@ namespace Cheese.Tests {
 			Assert.Empty(events("cat_bait"));
 			Assert.StartsWith("Screen: GameScreen\n  ShopScreen", shows[2]);
 			Assert.StartsWith("Screen: GameScreen\n  GameScreen", shows[3]);
+		}
+
+		[Fact]
+		public void ABaitPlacedAfterACutTookTheFirstKeepsItsOwnTime() {
+			// The first bait (left low on 1-1) goes with the cut; the second comes 2.5 s later.
+			var shows = Shows(Play("click Play\nclick 1\nclick 1\nclick Power\nclick 4\nwait 0.5\nswipe 0 600 480 120\nwait 1.5\n" +
+				"show\nclick Power\nclick 4\nwait 5.7\nshow", Folder(Progress(won: "1-1:3", powerups: "mouse_bait:2"))));
+			Assert.DoesNotContain("mouse_bait at", shows[0]);
+			Assert.Contains("mouse_bait at", shows[1]);
 		}
 
 		[Fact]

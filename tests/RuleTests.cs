@@ -84,7 +84,7 @@ namespace Cheese.Tests {
 			screen.DialogBox("first");
 			screen.DialogBox("second", cantCancel: true);
 			var rate = false;
-			screen.CustomDialogBox("RateDialog").onSuccess(_ => rate = true);
+			screen.CustomDialogBox("RateDialog", () => { }).onSuccess(_ => rate = true);
 			Assert.Equal(new[] { "first" }, texts());
 			screen.ExecuteBackClick();
 			Host.Step();
@@ -97,6 +97,15 @@ namespace Cheese.Tests {
 			Host.Step();
 			Assert.Empty(texts());
 			Assert.True(rate);
+			// Yes opens the next queued dialog too.
+			screen.DialogBox("third", () => { });
+			screen.DialogBox("fourth");
+			Main.rootOverlay.Find<dfButton>("Yes").Tap();
+			Host.Step();
+			Assert.Equal(new[] { "third" }, texts());
+			Main.root.Find<dfButton>("Yes").Tap();
+			Host.Step();
+			Assert.Equal(new[] { "fourth" }, texts());
 		}
 
 		[Fact]
@@ -121,6 +130,12 @@ namespace Cheese.Tests {
 			Assert.Equal(dfAnchorStyle.Top | dfAnchorStyle.CenterHorizontal, logo.Anchor);
 			Assert.Equal(new Vector3(0, 620), menu.RelativePosition);
 			Assert.Equal(dfAnchorStyle.Bottom | dfAnchorStyle.Left, menu.Anchor);
+			// Without a logo, only the logo's entry is skipped.
+			UnityEngine.Object.Destroy(logo.gameObject);
+			Host.Step();
+			menu.RelativePosition = Vector3.zero;
+			Helpers.GUIConfig(root);
+			Assert.Equal(new Vector3(0, 620), menu.RelativePosition);
 		}
 	}
 }

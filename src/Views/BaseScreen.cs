@@ -144,7 +144,7 @@ namespace Views
         }
 
         /// <summary>
-        /// Holds deferred dialog creators, opened one at a time as earlier dialogs are cancelled.
+        /// Holds deferred dialog creators, opened one at a time as earlier dialogs close.
         /// </summary>
         readonly Queue<Action> dialogBoxQueue = new Queue<Action>();
         
@@ -178,6 +178,8 @@ namespace Views
                         dialogActive = false;
                         GameObject.Destroy(modal.gameObject);
                         onYes();
+                        if (dialogBoxQueue.Count > 0)
+                            dialogBoxQueue.Dequeue()();
                     };
             }
             dialogNoInternal =
@@ -239,6 +241,8 @@ namespace Views
                             dialogActive = false;
                             GameObject.Destroy(modal.gameObject);
                             onYes();
+                            if (dialogBoxQueue.Count > 0)
+                                dialogBoxQueue.Dequeue()();
                         };
             }
             dialogNoInternal =

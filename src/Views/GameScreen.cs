@@ -71,8 +71,8 @@ namespace Views
             pauseScreen.Find<dfControl>("Restart").Click += (control, @event) => { restartClick(); };
             muteControl = pauseScreen.Find<dfSprite>("Sound");
             muteControl.Click += (control, @event) => { muteClick(); };
-            // Pausing sets timeScale to 0, so leaving to the menu must restore it.
-            pauseScreen.Find<dfControl>("Menu").Click += (control, @event) => { Time.timeScale = 1; onBack(); };
+            // Leaving to the menu resumes first: it pops the pause modal and restores timeScale.
+            pauseScreen.Find<dfControl>("Menu").Click += (control, @event) => { resumeClick(); onBack(); };
 
             winScreen.Find("Next").Click += (control, @event) =>
                                                 {
@@ -387,6 +387,7 @@ namespace Views
                 }
 
                 GameObject.Destroy(finger);
+                GameObject.Destroy(hole);
                 forceUseGift = false;
             }
             gift = false;
@@ -541,7 +542,7 @@ namespace Views
             int maxForThreeStars;
             stats.LevelComplete(world, level, game.cuts, out stars, out maxForThreeStars, out coinsEarned);
             winScreen.enabled = true;
-            AspectRatioResizer.RecalculateRecursive(pauseScreen.gameObject);
+            AspectRatioResizer.RecalculateRecursive(winScreen.gameObject);
             winScreen.Find<dfLabel>("Coins").Text = coinsEarned.ToString();
             winScreen.Find<dfLabel>("Slice count").Text = game.cuts.ToString();
             dfLabel maxForThreeStarsLabel = winScreen.Find<dfLabel>("Max Slices");

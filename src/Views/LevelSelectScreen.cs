@@ -45,7 +45,7 @@ namespace Views {
             this.world = world;
             this.onLevelSelect = onLevelSelect;
 
-            Main.backgroundTable.renderer.material.SetTexture(0, UnityEngine.Resources.Load<UnityEngine.Texture>("Textures/table_" + Stats.TableColor(world)));
+            Main.backgroundTable.renderer.material.SetTexture(UnityEngine.Shader.PropertyToID("_MainTex"), UnityEngine.Resources.Load<UnityEngine.Texture>("Textures/table_" + Stats.TableColor(world)));
 
             for (var i = 1; i <= 15; i++) {
                 var button = this.buttons[i - 1];

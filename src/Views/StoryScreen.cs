@@ -21,7 +21,7 @@ namespace Views {
 
         /// <summary>
         /// Killing the fade and zeroing nextResume ends the current wait on the next frame.
-        /// clickedNext then skips the fade-out.
+        /// clickedNext then skips the fade-out; a tap during the fade-out only ends it.
         /// </summary>
         private void Next() {
             Go.killAllTweensWithTarget(display);
@@ -42,6 +42,7 @@ namespace Views {
             for (int i = 1; i <= 4; i++) {
                 display.SpriteName = "story_" + i;
                 display.Opacity = 0;
+                this.clickedNext = false;
 
                 Go.to(display, 1, new GoTweenConfig().floatProp("Opacity", 1, false));
                 nextResume = Time.time + 2.5f;
