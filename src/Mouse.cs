@@ -99,11 +99,11 @@ public class Mouse : MonoBehaviour {
 		}
 
 		// The jump ends only after 0.9 s and once the piece no longer overlaps an obstacle, so it
-		// never lands inside one; until then layer 9 stays active.
+		// never lands inside one; until then it stays on the flying layer.
 		if (isJumping && Time.time - jumpTime > 0.9f) {
 			if (!OverlapsWithObstacles()) {
 				isJumping = false;
-				gameObject.layer = 8;
+				gameObject.layer = Layer.MOBS;
 				RecalculateScale ();
 				animator.Play("Walk");
 			}
@@ -249,7 +249,7 @@ public class Mouse : MonoBehaviour {
 		
 		SetVelocity(Geometry.AngleToVector(angle));
 		isJumping = true;
-		gameObject.layer = 9;
+		gameObject.layer = Layer.FLYING;
 		RecalculateScale ();
 		jumpTime = Time.time;
 		animator.Play("Jump");

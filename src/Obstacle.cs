@@ -12,7 +12,7 @@ public class Obstacle
 		this.points = points;
 
 		go = new GameObject();
-		go.layer = 10;
+		go.layer = Layer.OBSTACLES;
 		go.transform.parent = parent.transform;
 		go.transform.localPosition = Vector3.zero;
 

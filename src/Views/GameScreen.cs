@@ -351,8 +351,8 @@ namespace Views
                 forceUseGiftState = 1;
                 // Step 1 points the finger at the Power button. The hole follows the finger.
                 GameObject finger = ResourceLoader.Instantiate("finger", game.polygon);
-                finger.layer = 11;
-                finger.transform.GetChild(0).gameObject.layer = 11;
+                finger.layer = Layer.GUI;
+                finger.transform.GetChild(0).gameObject.layer = Layer.GUI;
                 finger.transform.localScale *= 0.15f;
                 finger.transform.Rotate(Vector3.forward, 50);
                 finger.GetComponentInChildren<Animator>().Play("Point");

@@ -286,8 +286,8 @@ namespace Views {
 
             //Get the cursor
             GameObject finger = ResourceLoader.Instantiate("finger");
-            finger.layer = 11;
-            finger.transform.GetChild(0).gameObject.layer = 11;
+            finger.layer = Layer.GUI;
+            finger.transform.GetChild(0).gameObject.layer = Layer.GUI;
             finger.transform.localScale *= 0.15f;
             finger.transform.Rotate(Vector3.forward, 50);
             finger.GetComponentInChildren<Animator>().Play("Point");
