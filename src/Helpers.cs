@@ -92,8 +92,7 @@ public static class Helpers {
 		}
 		else {
 			dfGUIManager manager = owner.GetManager();
-			Vector2 res = manager.GetScreenSize();
-			return res;
+			return manager.GetScreenSize();
 		}
 	}
 

@@ -110,7 +110,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
       incentivizedFns[provider.network] = t;
       Log.debug(provider.network + " incentivized initialized.");
     });
-    ((IObservable<bool>) provider.videoInterstitalShowing).subscribe(showing => {
+    provider.videoInterstitalShowing.subscribe(showing => {
       // Mutes all game audio while any network's video plays. Each network sets the same flag, so
       // the last report to arrive wins.
       AudioListener.pause = showing;

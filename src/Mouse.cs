@@ -286,7 +286,7 @@ public class Mouse : MonoBehaviour {
 			transform.localScale = originalScale;
 		if (isJumping) {
 			transform.localScale *= 1.00001f; // "fixes" bug where mouse isnt properly erased from screen resulting in the win animation not playing
-			transform.GetChild(0).localScale = (Vector3)originalChildScale * 1.2f;
+			transform.GetChild(0).localScale = originalChildScale * 1.2f;
 		}
 		else {
 			transform.GetChild(0).localScale = originalChildScale;

@@ -48,9 +48,8 @@ namespace Views {
                     worldc.Find("Need Stars").enabled = true;
                     fire.gameObject.SetActive(false);
                 }
-                var ws = stats.GetWorldStars(i);
                 // 45 is 15 levels times 3 stars.
-                worldc.Find<dfLabel>("Stars").Text = string.Empty + ws + "/45";
+                worldc.Find<dfLabel>("Stars").Text = string.Empty + stars + "/45";
 
                 worldc.Find<dfLabel>("Need Stars").Text = Stats.NeedStars[i-1].ToString();
             }
