@@ -680,8 +680,7 @@ public class Game {
 			}
 		}
 
-		// Despite the name, areas holds how many non-charType-4 characters each piece contains.
-		var areas = newPolygons.Select((p, index) => {
+		var mouseCounts = newPolygons.Select((p, index) => {
 			DebugLine(p, new Color32(200, 0, 0, 255));
 
 			int count = 0;
@@ -700,15 +699,15 @@ public class Game {
 		// On a tie the earlier piece is kept.
 		var max = 0;
 		for (var i = 1; i < newPolygons.Count; i++) {
-			if (areas[i] > areas[max]) {
+			if (mouseCounts[i] > mouseCounts[max]) {
 				max = i;
 			}
 		}
 
 		var contains = newPolygons[max];
-		var stay = areas[max];
-		var hasMouse = mouses.Count(mouse => mouse.charType != 4);
-		if (stay < hasMouse) {
+		var stay = mouseCounts[max];
+		var totalMice = mouses.Count(mouse => mouse.charType != 4);
+		if (stay < totalMice) {
 			Debug.Log("Mouses on different sizes");
 			foreach (var mouse in mouses) {
 				if (mouse.charType != 4) {
